@@ -8,7 +8,7 @@ apt-get update -q
 DEBIAN_FRONTEND=noninteractive apt-get install -y -q mono-complete xvfb x11-utils postgresql
 
 service postgresql start
-pgrep -x Xvfb >/dev/null || (setsid Xvfb :99 -screen 0 1024x768x24 >/dev/null 2>&1 &)
+DISPLAY=:99 xwininfo -root >/dev/null 2>&1 || (setsid Xvfb :99 -screen 0 1024x768x24 >/dev/null 2>&1 &)
 for i in $(seq 50); do DISPLAY=:99 xwininfo -root >/dev/null 2>&1 && break; sleep 0.2; done
 
 runuser -u postgres -- psql -q <<'SQL'
