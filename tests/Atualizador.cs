@@ -60,28 +60,32 @@ namespace Inside.Sincronizador.Tests
         }
 
         /// <summary>
-        /// Runs the updater to its end; false, and the updater ended, when it is still up after 30 seconds.
+        /// Runs the updater until it ends by itself (true) or 30 seconds pass, when it is ended.
         /// </summary>
         public static bool Executar(string pasta, string argumentos)
         {
             using (var atualizador = Iniciar(pasta, argumentos))
             {
-                if (atualizador.WaitForExit(30000))
-                {
-                    return true;
-                }
-                atualizador.Kill();
-                atualizador.WaitForExit();
-                return false;
+                var terminou = atualizador.WaitForExit(30000);
+                Encerrar(atualizador);
+                return terminou;
             }
         }
 
-        public static Process Iniciar(string pasta, string argumentos) =>
-            Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Diretorio, "Inside.Sincronizador.exe")}\" {argumentos}")
+        /// <summary>
+        /// Runs the updater until the display shows the warning dialog, then ends it; returns the
+        /// windows and controls that the display showed then (xwininfo -tree).
+        /// </summary>
+        public static string ExecutarAteAviso(string pasta, string argumentos)
+        {
+            using (var atualizador = Iniciar(pasta, argumentos))
             {
-                WorkingDirectory = pasta,
-                UseShellExecute = false
-            });
+                var tela = "";
+                Aguardar(() => (tela = Tela()).Contains("\"Atenção\""));
+                Encerrar(atualizador);
+                return tela;
+            }
+        }
 
         /// <summary>
         /// A native process named like the program, as a running copy of it.
@@ -103,30 +107,41 @@ namespace Inside.Sincronizador.Tests
             return File.Exists(arquivo) ? File.ReadAllText(arquivo) : null;
         }
 
-        /// <summary>
-        /// Waits up to 30 seconds for the condition.
-        /// </summary>
-        public static bool Aguardar(Func<bool> condicao)
+        private static Process Iniciar(string pasta, string argumentos) =>
+            Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Diretorio, "Inside.Sincronizador.exe")}\" {argumentos}")
+            {
+                WorkingDirectory = pasta,
+                UseShellExecute = false
+            });
+
+        private static void Encerrar(Process processo)
+        {
+            if (!processo.HasExited)
+            {
+                processo.Kill();
+            }
+            processo.WaitForExit();
+        }
+
+        private static void Aguardar(Func<bool> condicao)
         {
             for (var i = 0; i < 300 && !condicao(); i++)
             {
                 Thread.Sleep(100);
             }
-            return condicao();
         }
 
-        /// <summary>
-        /// Whether the display shows a window (or control) with that text.
-        /// </summary>
-        public static bool Janela(string texto)
+        private static string Tela()
         {
             var informacao = new ProcessStartInfo("xwininfo", "-root -tree") { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 };
             informacao.EnvironmentVariables["LC_ALL"] = "C.UTF-8";
-            var xwininfo = Process.Start(informacao);
-            return xwininfo.StandardOutput.ReadToEnd().Contains($"\"{texto}\"");
+            using (var xwininfo = Process.Start(informacao))
+            {
+                return xwininfo.StandardOutput.ReadToEnd();
+            }
         }
 
-        public static string Md5(byte[] conteudo) =>
+        private static string Md5(byte[] conteudo) =>
             string.Concat(MD5.Create().ComputeHash(conteudo).Select(x => x.ToString("x2")));
 
         private static byte[] Compactar(byte[] conteudo)

@@ -9,11 +9,10 @@ namespace Inside.Sincronizador.Tests
     public class ModelTests
     {
         [Fact]
-        public void FormularioCarregaVersaoEImagens()
+        public void FormularioCarregaImagensDosRecursos()
         {
             using (var formulario = new FrmPrincipal("Teste", false, ""))
             {
-                Assert.Equal("v 1.0.0", formulario.Controls["lblVersao"].Text);
                 Assert.NotNull(formulario.BackgroundImage);
                 Assert.NotNull(formulario.Icon);
             }

@@ -32,20 +32,12 @@ namespace Inside.Sincronizador.Tests
                 ("Falha.dll", "", naoAssembly));
             var log = Path.Combine(Atualizador.Diretorio, "Inside.Sincronizador.log");
             File.Delete(log);
-            var atualizador = Atualizador.Iniciar(pasta, "ProgDllErro");
 
-            try
-            {
-                Assert.True(Atualizador.Aguardar(() => Atualizador.Janela("Atenção")));
-                Assert.Contains("BadImageFormatException", File.ReadAllText(log));
-                Assert.Contains($"{pasta}/Falha.dll", File.ReadAllText(log));
-                Assert.False(File.Exists(Path.Combine(pasta, "ProgDllErro.args.txt")));
-            }
-            finally
-            {
-                atualizador.Kill();
-                atualizador.WaitForExit();
-            }
+            Assert.Contains("\"Atenção\"", Atualizador.ExecutarAteAviso(pasta, "ProgDllErro"));
+
+            Assert.Contains("BadImageFormatException", File.ReadAllText(log));
+            Assert.Contains($"{pasta}/Falha.dll", File.ReadAllText(log));
+            Assert.False(File.Exists(Path.Combine(pasta, "ProgDllErro.args.txt")));
         }
     }
 }

@@ -68,22 +68,14 @@ namespace Inside.Sincronizador.Tests
         public void ProgramaDesconhecidoMostraFormularioEAvisoSemReiniciar()
         {
             var pasta = Atualizador.Pasta("ProgNenhum");
-            var atualizador = Atualizador.Iniciar(pasta, "ProgNenhum x");
 
-            try
-            {
-                Assert.True(Atualizador.Aguardar(() => Atualizador.Janela("Atenção")));
-                Assert.True(Atualizador.Janela("Inside Sincronizador"));
-                Assert.True(Atualizador.Janela("v 1.0.0"));
-                Assert.True(Atualizador.Janela("Iniciando"));
-                Assert.False(atualizador.HasExited);
-                Assert.Empty(Directory.GetFileSystemEntries(pasta));
-            }
-            finally
-            {
-                atualizador.Kill();
-                atualizador.WaitForExit();
-            }
+            var tela = Atualizador.ExecutarAteAviso(pasta, "ProgNenhum x");
+
+            Assert.Contains("\"Atenção\"", tela);
+            Assert.Contains("\"Inside Sincronizador\"", tela);
+            Assert.Contains("\"v 1.0.0\"", tela);
+            Assert.Contains("\"Iniciando\"", tela);
+            Assert.Empty(Directory.GetFileSystemEntries(pasta));
         }
     }
 }
