@@ -21,7 +21,7 @@ SQL
 mkdir -p stubs/bin
 mcs -out:stubs/bin/Programa.exe stubs/Programa.cs
 mcs -out:/usr/lib/mono/4.5/ngen.exe stubs/ngen.cs
-gzip -kc stubs/bin/Programa.exe > stubs/bin/Programa.exe.gz
-gzip -kc stubs/Programa.cs > stubs/bin/Programa.cs.gz
+gzip -c stubs/bin/Programa.exe > stubs/bin/Programa.exe.gz
+gzip -c stubs/Programa.cs > stubs/bin/Programa.cs.gz
 
 PGPASSWORD=inside psql -q -h localhost -U inside -d atualizador -v ON_ERROR_STOP=1 -f stubs/schema.sql -f stubs/exemplo.sql >/dev/null

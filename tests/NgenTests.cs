@@ -35,8 +35,9 @@ namespace Inside.Sincronizador.Tests
 
             Assert.Contains("\"Atenção\"", Atualizador.ExecutarAteAviso(pasta, "ProgDllErro"));
 
-            Assert.Contains("BadImageFormatException", File.ReadAllText(log));
-            Assert.Contains($"{pasta}/Falha.dll", File.ReadAllText(log));
+            var registro = File.ReadAllText(log);
+            Assert.Contains("BadImageFormatException", registro);
+            Assert.Contains($"{pasta}/Falha.dll", registro);
             Assert.False(File.Exists(Path.Combine(pasta, "ProgDllErro.args.txt")));
         }
     }
