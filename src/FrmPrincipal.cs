@@ -273,7 +273,7 @@ namespace Inside.Sincronizador
 
         private void ExecutarProcesso(string executavel, string comando, bool aguarda)
         {
-            var cmd = new Process();
+            using var cmd = new Process();
             var cmdStartInfo = new ProcessStartInfo
             {
                 WindowStyle = ProcessWindowStyle.Hidden,
@@ -326,6 +326,7 @@ namespace Inside.Sincronizador
                 try
                 {
                     processo.Kill();
+                    processo.WaitForExit();
                 }
                 catch (Exception)
                 {
@@ -379,7 +380,7 @@ namespace Inside.Sincronizador
         private void BgWorkerSincronizarArquivos_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             // Errors from DoWork arrive here as UserState in place of the usual status string.
-            if (e.UserState.GetType().IsSubclassOf(typeof(Exception)))
+            if (e.UserState is Exception)
             {
                 SistemaAtualizado = false;
                 ExcecaoProcessoAtualizacao = e.UserState as Exception;

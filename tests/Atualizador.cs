@@ -74,16 +74,18 @@ namespace Inside.Sincronizador.Tests
 
         /// <summary>
         /// Runs the updater until the display shows the warning dialog, then ends it; returns the
-        /// windows and controls that the display showed then (xwininfo -tree).
+        /// windows and controls that the display showed then (xwininfo -tree), followed by the
+        /// exceptions that Mono traced in the updater.
         /// </summary>
         public static string ExecutarAteAviso(string pasta, string argumentos)
         {
-            using (var atualizador = Iniciar(pasta, argumentos))
+            var excecoes = new StringBuilder();
+            using (var atualizador = Iniciar(pasta, argumentos, excecoes))
             {
                 var tela = "";
                 Aguardar(() => (tela = Tela()).Contains("\"Atenção\""));
                 Encerrar(atualizador);
-                return tela;
+                return tela + excecoes;
             }
         }
 
@@ -107,12 +109,27 @@ namespace Inside.Sincronizador.Tests
             return File.Exists(arquivo) ? File.ReadAllText(arquivo) : null;
         }
 
-        private static Process Iniciar(string pasta, string argumentos) =>
-            Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Diretorio, "Inside.Sincronizador.exe")}\" {argumentos}")
+        private static Process Iniciar(string pasta, string argumentos, StringBuilder excecoes = null)
+        {
+            var informacao = new ProcessStartInfo("mono", $"\"{Path.Combine(Diretorio, "Inside.Sincronizador.exe")}\" {argumentos}")
             {
                 WorkingDirectory = pasta,
-                UseShellExecute = false
-            });
+                UseShellExecute = false,
+                RedirectStandardOutput = excecoes != null
+            };
+            if (excecoes != null)
+            {
+                // Mono prints each exception thrown, also those that its message loop swallows.
+                informacao.EnvironmentVariables["MONO_ENV_OPTIONS"] = "--trace=E:all";
+            }
+            var atualizador = Process.Start(informacao);
+            if (excecoes != null)
+            {
+                atualizador.OutputDataReceived += (_, linha) => excecoes.AppendLine(linha.Data);
+                atualizador.BeginOutputReadLine();
+            }
+            return atualizador;
+        }
 
         private static void Encerrar(Process processo)
         {

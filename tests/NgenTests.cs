@@ -33,7 +33,9 @@ namespace Inside.Sincronizador.Tests
             var log = Path.Combine(Atualizador.Diretorio, "Inside.Sincronizador.log");
             File.Delete(log);
 
-            Assert.Contains("\"Atenção\"", Atualizador.ExecutarAteAviso(pasta, "ProgDllErro"));
+            var aviso = Atualizador.ExecutarAteAviso(pasta, "ProgDllErro");
+            Assert.Contains("\"Atenção\"", aviso);
+            Assert.DoesNotContain("InvalidCastException", aviso);
 
             var registro = File.ReadAllText(log);
             Assert.Contains("BadImageFormatException", registro);
