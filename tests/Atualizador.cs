@@ -111,18 +111,14 @@ namespace Inside.Sincronizador.Tests
 
         private static Process Iniciar(string pasta, string argumentos, StringBuilder excecoes = null)
         {
-            var informacao = new ProcessStartInfo("mono", $"\"{Path.Combine(Diretorio, "Inside.Sincronizador.exe")}\" {argumentos}")
+            // Mono's trace prints each exception thrown in the updater, also those that its message
+            // loop swallows; as an option of this mono only, it leaves ngen.exe's output as it is.
+            var atualizador = Process.Start(new ProcessStartInfo("mono", $"{(excecoes != null ? "--trace=E:all " : "")}\"{Path.Combine(Diretorio, "Inside.Sincronizador.exe")}\" {argumentos}")
             {
                 WorkingDirectory = pasta,
                 UseShellExecute = false,
                 RedirectStandardOutput = excecoes != null
-            };
-            if (excecoes != null)
-            {
-                // Mono prints each exception thrown, also those that its message loop swallows.
-                informacao.EnvironmentVariables["MONO_ENV_OPTIONS"] = "--trace=E:all";
-            }
-            var atualizador = Process.Start(informacao);
+            });
             if (excecoes != null)
             {
                 atualizador.OutputDataReceived += (_, linha) => excecoes.AppendLine(linha.Data);
