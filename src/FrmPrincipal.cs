@@ -314,14 +314,14 @@ namespace Inside.Sincronizador
         {
             // Processes are matched by name without the .exe extension. A null name yields no
             // matches.
-            var processsos = Process.GetProcessesByName(nomePrograma ?? "");
+            var processos = Process.GetProcessesByName(nomePrograma ?? "");
 
-            if (!processsos.Any())
+            if (!processos.Any())
             {
                 return;
             }
 
-            foreach (var processo in processsos)
+            foreach (var processo in processos)
             {
                 try
                 {
